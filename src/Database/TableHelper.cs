@@ -25,7 +25,7 @@ namespace System.Database.Extend
 
             if (string.IsNullOrEmpty(strFullPathAndExcelFileName))
             {
-                strFullPathAndExcelFileName = Directory.GetCurrentDirectory() + "\\" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_fffffff") + ".xls";
+                strFullPathAndExcelFileName = Path.Combine(Directory.GetCurrentDirectory(), DateTime.Now.ToString("yyyy_MM_dd_HH_mm_fffffff") + ".xls");
             }
 
             if (!strFullPathAndExcelFileName.EndsWith(".xls"))
@@ -122,7 +122,7 @@ namespace System.Database.Extend
 
             if (string.IsNullOrEmpty(strFullPathAndExcelFileName))
             {
-                strFullPathAndExcelFileName = Directory.GetCurrentDirectory() + "\\" + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_fffffff") + ".xls";
+                strFullPathAndExcelFileName = Path.Combine(Directory.GetCurrentDirectory(), DateTime.Now.ToString("yyyy_MM_dd_HH_mm_fffffff") + ".xls");
             }
 
             if (!strFullPathAndExcelFileName.EndsWith(".xls"))

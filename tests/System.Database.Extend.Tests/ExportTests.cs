@@ -99,12 +99,24 @@ public class ExportTests : IDisposable
     }
 
     [Fact]
-    public void DataTableToExcel_AppendsXls()
+    public void DataTableToExcel_AppendsXlsAndDefaultsToCurrentDirectory()
     {
         string strFile = TableHelper.DataTableToExcel(NewTable("Users"), Path.Combine(strFolder, "users"));
         Assert.Equal(Path.Combine(strFolder, "users.xls"), strFile);
         Assert.True(File.Exists(strFile));
 
+        string strCurrent = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(strFolder);
+        try
+        {
+            strFile = TableHelper.DataTableToExcel(NewTable("Users"));
+            Assert.Equal(Directory.GetCurrentDirectory(), Path.GetDirectoryName(strFile));
+            Assert.True(File.Exists(strFile));
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(strCurrent);
+        }
     }
 
     [Fact]
