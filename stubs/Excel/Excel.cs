@@ -173,7 +173,7 @@ namespace Excel
         {
             set
             {
-                HSSFWorkbook book = (HSSFWorkbook)worksheet.sheet.Workbook;
+                IWorkbook book = worksheet.sheet.Workbook;
                 worksheet.cellStyle = book.CreateCellStyle();
                 worksheet.cellStyle.DataFormat = book.CreateDataFormat().GetFormat(value);
             }
