@@ -35,42 +35,48 @@ namespace System.Database.Extend
 
             DateTime dtNow = DateTime.Now;  //将此刻的时间先记录下来，用于后面删除Excel进程时进行时间对比用！
             Excel.Application xlsObj = new Excel.Application();
-            xlsObj.Visible = false;
-            Excel.Workbook xlsBook = xlsObj.Workbooks.Add(true);
-            Excel.Worksheet xlsSheet = (Excel.Worksheet)xlsBook.ActiveSheet;
-            xlsSheet.Cells.NumberFormatLocal = "@";
-            if (string.IsNullOrEmpty(strSheetName))
+            try
             {
-                xlsSheet.Name = string.IsNullOrEmpty(dtblSource.TableName) ? "Sheet1" : dtblSource.TableName;
-            }
-            else
-            {
-                xlsSheet.Name = strSheetName;
-            }
-
-            //写第一行的字段名
-            for (int i = 0; i < dtblSource.Columns.Count; i++)
-            {
-                xlsSheet.Cells[1, i + 1] = dtblSource.Columns[i].ColumnName;
-                if (isAddColComment)
+                xlsObj.Visible = false;
+                Excel.Workbook xlsBook = xlsObj.Workbooks.Add(true);
+                Excel.Worksheet xlsSheet = (Excel.Worksheet)xlsBook.ActiveSheet;
+                xlsSheet.Cells.NumberFormatLocal = "@";
+                if (string.IsNullOrEmpty(strSheetName))
                 {
-                    xlsSheet.get_Range(xlsSheet.Cells[1, i + 1], xlsSheet.Cells[1, i + 1]).AddComment(dtblSource.Columns[i].Caption);
+                    xlsSheet.Name = string.IsNullOrEmpty(dtblSource.TableName) ? "Sheet1" : dtblSource.TableName;
                 }
-            }
-
-            //写后面行的值
-            for (int i = 0; i < dtblSource.Rows.Count; i++)
-            {
-                for (int j = 0; j < dtblSource.Columns.Count; j++)
+                else
                 {
-                    xlsSheet.Cells[i + 2, j + 1] = dtblSource.Rows[i][j];
+                    xlsSheet.Name = strSheetName;
                 }
+
+                //写第一行的字段名
+                for (int i = 0; i < dtblSource.Columns.Count; i++)
+                {
+                    xlsSheet.Cells[1, i + 1] = dtblSource.Columns[i].ColumnName;
+                    if (isAddColComment)
+                    {
+                        xlsSheet.get_Range(xlsSheet.Cells[1, i + 1], xlsSheet.Cells[1, i + 1]).AddComment(dtblSource.Columns[i].Caption);
+                    }
+                }
+
+                //写后面行的值
+                for (int i = 0; i < dtblSource.Rows.Count; i++)
+                {
+                    for (int j = 0; j < dtblSource.Columns.Count; j++)
+                    {
+                        xlsSheet.Cells[i + 2, j + 1] = dtblSource.Rows[i][j];
+                    }
+                }
+
+                xlsBook.SaveCopyAs(strFullPathAndExcelFileName);
             }
+            finally
+            {
+                DateTime dtAfter = DateTime.Now;
 
-            xlsBook.SaveCopyAs(strFullPathAndExcelFileName);
-            DateTime dtAfter = DateTime.Now;
-
-            KillExcelProcess(dtNow, dtAfter);
+                KillExcelProcess(dtNow, dtAfter);
+            }
 
             return strFullPathAndExcelFileName;
         }
@@ -132,42 +138,48 @@ namespace System.Database.Extend
 
             DateTime dtNow = DateTime.Now;  //将此刻的时间先记录下来，用于后面删除Excel进程时进行时间对比用！
             Excel.Application xlsObj = new Excel.Application();
-            xlsObj.Visible = false;
-            Excel.Workbook xlsBook = xlsObj.Workbooks.Add(true);
-            for (int tabeIndex = 0; tabeIndex < dstSource.Tables.Count; tabeIndex++)
+            try
             {
-                DataTable tableTmp = dstSource.Tables[tabeIndex];
-                Excel.Worksheet xlsSheet = (Excel.Worksheet)xlsBook.ActiveSheet;
-                xlsSheet.Cells.NumberFormatLocal = "@";
-                xlsSheet.Name = string.IsNullOrEmpty(tableTmp.TableName) ? ("Sheet" + tabeIndex.ToString()) : tableTmp.TableName;
-                //写第一行的字段名
-                for (int i = 0; i < tableTmp.Columns.Count; i++)
+                xlsObj.Visible = false;
+                Excel.Workbook xlsBook = xlsObj.Workbooks.Add(true);
+                for (int tabeIndex = 0; tabeIndex < dstSource.Tables.Count; tabeIndex++)
                 {
-                    xlsSheet.Cells[1, i + 1] = tableTmp.Columns[i].ColumnName;
-                    if (isAddColComment)
+                    DataTable tableTmp = dstSource.Tables[tabeIndex];
+                    Excel.Worksheet xlsSheet = (Excel.Worksheet)xlsBook.ActiveSheet;
+                    xlsSheet.Cells.NumberFormatLocal = "@";
+                    xlsSheet.Name = string.IsNullOrEmpty(tableTmp.TableName) ? ("Sheet" + tabeIndex.ToString()) : tableTmp.TableName;
+                    //写第一行的字段名
+                    for (int i = 0; i < tableTmp.Columns.Count; i++)
                     {
-                        xlsSheet.get_Range(xlsSheet.Cells[1, i + 1], xlsSheet.Cells[1, i + 1]).AddComment(tableTmp.Columns[i].Caption);
+                        xlsSheet.Cells[1, i + 1] = tableTmp.Columns[i].ColumnName;
+                        if (isAddColComment)
+                        {
+                            xlsSheet.get_Range(xlsSheet.Cells[1, i + 1], xlsSheet.Cells[1, i + 1]).AddComment(tableTmp.Columns[i].Caption);
+                        }
                     }
+
+                    //写后面行的值
+                    for (int i = 0; i < tableTmp.Rows.Count; i++)
+                    {
+                        for (int j = 0; j < tableTmp.Columns.Count; j++)
+                        {
+                            xlsSheet.Cells[i + 2, j + 1] = tableTmp.Rows[i][j];
+                        }
+                    }
+
+                    xlsBook.Worksheets.Add(System.Reflection.Missing.Value, xlsSheet, 1, Excel.XlSheetType.xlWorksheet);
                 }
 
-                //写后面行的值
-                for (int i = 0; i < tableTmp.Rows.Count; i++)
-                {
-                    for (int j = 0; j < tableTmp.Columns.Count; j++)
-                    {
-                        xlsSheet.Cells[i + 2, j + 1] = tableTmp.Rows[i][j];
-                    }
-                }
-
-                xlsBook.Worksheets.Add(System.Reflection.Missing.Value, xlsSheet, 1, Excel.XlSheetType.xlWorksheet);
+                Excel.Worksheet xlsSheetTmp = (Excel.Worksheet)xlsBook.ActiveSheet;
+                xlsSheetTmp.Delete();
+                xlsBook.SaveCopyAs(strFullPathAndExcelFileName);
             }
+            finally
+            {
+                DateTime dtAfter = DateTime.Now;
 
-            Excel.Worksheet xlsSheetTmp = (Excel.Worksheet)xlsBook.ActiveSheet;
-            xlsSheetTmp.Delete();
-            xlsBook.SaveCopyAs(strFullPathAndExcelFileName);
-            DateTime dtAfter = DateTime.Now;
-
-            KillExcelProcess(dtNow, dtAfter);
+                KillExcelProcess(dtNow, dtAfter);
+            }
 
             return strFullPathAndExcelFileName;
         }
