@@ -4,6 +4,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Reflection;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace System.Database.Extend
 {
@@ -75,7 +76,7 @@ namespace System.Database.Extend
             {
                 DateTime dtAfter = DateTime.Now;
 
-                KillExcelProcess(dtNow, dtAfter);
+                KillExcelProcess(dtNow, dtAfter, xlsObj.Hwnd);
             }
 
             return strFullPathAndExcelFileName;
@@ -178,7 +179,7 @@ namespace System.Database.Extend
             {
                 DateTime dtAfter = DateTime.Now;
 
-                KillExcelProcess(dtNow, dtAfter);
+                KillExcelProcess(dtNow, dtAfter, xlsObj.Hwnd);
             }
 
             return strFullPathAndExcelFileName;
@@ -207,28 +208,36 @@ namespace System.Database.Extend
         }
 
         #region KillProcess:终止某个任务进程
-        internal static void KillExcelProcess(DateTime beforeTime, DateTime afterTime)
+        internal static void KillExcelProcess(DateTime beforeTime, DateTime afterTime, int intHwnd)
         {
-            KillProcess("Excel", beforeTime, afterTime);
+            KillProcess("Excel", beforeTime, afterTime, intHwnd);
         }
-        internal static void KillWordProcess(DateTime beforeTime, DateTime afterTime)
+        internal static void KillWordProcess(DateTime beforeTime, DateTime afterTime, int intHwnd)
         {
-            KillProcess("Word", beforeTime, afterTime);
+            KillProcess("WINWORD", beforeTime, afterTime, intHwnd);
         }
-        internal static void KillProcess(string strProcessName, DateTime beforeTime, DateTime afterTime)
+        internal static void KillProcess(string strProcessName, DateTime beforeTime, DateTime afterTime, int intHwnd)
         {
             Process[] myproc = Process.GetProcessesByName(strProcessName);
+            int intProcessId = 0;   //只终止主窗口为intHwnd的进程，即本次启动的那一个；没有窗口（intHwnd为0）则没有要终止的进程
+            if (intHwnd != 0)
+            {
+                GetWindowThreadProcessId(new IntPtr(intHwnd), out intProcessId);
+            }
 
             //得到所有打开的进程
             foreach (Process thisproc in myproc)
             {
                 DateTime tmpTime = thisproc.StartTime;
-                if (tmpTime > beforeTime && tmpTime < afterTime)
+                if (tmpTime > beforeTime && tmpTime < afterTime && thisproc.Id == intProcessId)
                 {
                     thisproc.Kill();
                 }
             }
         }
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowThreadProcessId(IntPtr hWnd, out int lpdwProcessId);
         #endregion
     }
 }

@@ -17,6 +17,11 @@ namespace Excel
     {
         public bool Visible { get; set; }
 
+        /// <summary>
+        /// 主窗口句柄：替身不开窗口，也不启动进程，故为0
+        /// </summary>
+        public int Hwnd { get; }
+
         public Workbooks Workbooks { get; } = new Workbooks();
     }
 

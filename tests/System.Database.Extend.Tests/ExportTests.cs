@@ -1,7 +1,9 @@
 using System;
 using System.Data;
 using System.Database.Extend;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
@@ -116,6 +118,44 @@ public class ExportTests : IDisposable
         finally
         {
             Directory.SetCurrentDirectory(strCurrent);
+        }
+    }
+
+    /// <summary>
+    /// 写入单元格时启动一个名为 Excel 的进程，如同用户在导出期间打开 Excel
+    /// </summary>
+    private sealed class StartsExcel
+    {
+        internal string strExcelPath;
+        internal Process proc;
+
+        public override string ToString()
+        {
+            Thread.Sleep(1100);
+            proc = Process.Start(strExcelPath, "60");
+            Thread.Sleep(1100);
+            return "";
+        }
+    }
+
+    [Fact]
+    public void DataTableToExcel_LeavesExcelStartedMeanwhileRunning()
+    {
+        StartsExcel excel = new StartsExcel { strExcelPath = Path.Combine(strFolder, "Excel") };
+        File.Copy("/bin/sleep", excel.strExcelPath);
+        DataTable dtblSource = new DataTable("Users");
+        dtblSource.Columns.Add("Value", typeof(object));
+        dtblSource.Rows.Add(excel);
+        try
+        {
+            TableHelper.DataTableToExcel(dtblSource, Path.Combine(strFolder, "meanwhile.xls"));
+
+            Assert.False(excel.proc.WaitForExit(1000));
+        }
+        finally
+        {
+            excel.proc.Kill();
+            excel.proc.WaitForExit();
         }
     }
 
