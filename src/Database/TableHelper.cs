@@ -143,12 +143,12 @@ namespace System.Database.Extend
             {
                 xlsObj.Visible = false;
                 Excel.Workbook xlsBook = xlsObj.Workbooks.Add(true);
-                for (int tabeIndex = 0; tabeIndex < dstSource.Tables.Count; tabeIndex++)
+                for (int tableIndex = 0; tableIndex < dstSource.Tables.Count; tableIndex++)
                 {
-                    DataTable tableTmp = dstSource.Tables[tabeIndex];
+                    DataTable tableTmp = dstSource.Tables[tableIndex];
                     Excel.Worksheet xlsSheet = (Excel.Worksheet)xlsBook.ActiveSheet;
                     xlsSheet.Cells.NumberFormatLocal = "@";
-                    xlsSheet.Name = string.IsNullOrEmpty(tableTmp.TableName) ? ("Sheet" + tabeIndex.ToString()) : tableTmp.TableName;
+                    xlsSheet.Name = string.IsNullOrEmpty(tableTmp.TableName) ? ("Sheet" + tableIndex.ToString()) : tableTmp.TableName;
                     //写第一行的字段名
                     for (int i = 0; i < tableTmp.Columns.Count; i++)
                     {
